@@ -1,0 +1,6 @@
+public enum DifficultyMode
+{
+    Normal,
+    Hard,
+    Hell
+}

@@ -1,0 +1,4 @@
+public static class FPSCounter
+{
+    public static bool Disabled = false;
+}
