@@ -92,8 +92,8 @@ public class SoundManager : MonoBehaviour
         audio.ignoreListenerVolume = true;
         _SoundEnabled = PlayerPrefs.GetInt("SoundEnabled", 1) == 0 ? false : true;
         _MusicEnabled = PlayerPrefs.GetInt("MusicEnabled", 1) == 0 ? false : true;
-        _SoundVolume = 1f;
-        _MusicVolume = .1f;
+        _SoundVolume = PlayerPrefs.GetFloat("SoundVolume", 1f);
+        _MusicVolume = PlayerPrefs.GetFloat("MusicVolume", .1f);
         SoundVolume = _SoundVolume;
         MusicVolume = _MusicVolume;
     }
