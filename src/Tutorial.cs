@@ -404,6 +404,7 @@ public class Tutorial : MonoBehaviour
 			Utils.FindNode(mainMenu.UIFloors.transform, "Store_Background").GetComponent<BoxCollider>().enabled = true;
 			Utils.FindNode(mainMenu.UIFloors.transform, "Skills_Background").GetComponent<BoxCollider>().enabled = true;
 			Utils.FindNode(mainMenu.UIStore.transform, "Upgrade_Background").GetComponent<BoxCollider>().enabled = true;
+			Utils.FindNode(mainMenu.UIStore.transform, "Equip_Background").GetComponent<BoxCollider>().enabled = true;
 			Utils.FindNode(mainMenu.UIStore.transform, "Sell_Background").GetComponent<BoxCollider>().enabled = true;
 			Utils.FindNode(mainMenu.UIStore.transform, "Buy_Background").GetComponent<BoxCollider>().enabled = true;
 			Utils.FindNode(mainMenu.UIStore.transform, "Disassemble_Background").GetComponent<BoxCollider>().enabled = true;
