@@ -18,6 +18,7 @@ public class MainMenu : MonoBehaviour
 
     void Awake()
     {
+        // The menu can be the first scene: the game manager is made here, as RoundManager does in a level.
         GameManager.Instance.transform.position = Vector3.zero;
     }
 

@@ -25,6 +25,7 @@ public static class GoogleIAB
     {
         StorePays = false;
         _Owned.Clear();
+        _Orders = 0;
     }
 
     public static void init(string publicKey) { GoogleIABManager.BillingSupported(); }

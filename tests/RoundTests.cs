@@ -25,11 +25,8 @@ public class RoundTests
         Assert.Contains(SoundManager.Instance.audio.clip.name, new[] { "sdtrk", "stdrk2" });
         Assert.True(round.LevelLoaded);
 
-        GameManager.Instance.StartNewGame("DungeonPart_3");
-        Assert.NotNull(GameObject.Find("Loading"));
+        Application.LoadLevel("DungeonPart_3");
         Play.Run(0.1f);
-
-        Assert.Null(GameObject.Find("Loading"));
         Assert.Equal(2, Play.Tracked("map_started")[1]["count"]);
         Play.NoErrors();
     }

@@ -43,7 +43,6 @@ public static class Scenes
             Node(hud, "Tip", typeof(UILabel));
             GameObject message = Node(hud, "Message");
             Node(message, "Message_Text", typeof(UILabel));
-            Node(message, "Ok_Background", typeof(BoxCollider));
             message.SetActive(false);
             Nodes(hud, typeof(UISprite), "Attack_Base", "Attack_Dash", "Attack_Dodge", "Attack_Charge");
             return hud;
@@ -62,7 +61,7 @@ public static class Scenes
         Nodes(menu.UIMenu, typeof(BoxCollider), "Menu_Store_Pressed", "Menu_Skills_Pressed", "Menu_Quests_Pressed");
 
         menu.UILocations = Node(root, "UILocations");
-        Nodes(menu.UILocations, typeof(UISprite), "Tutorial_Active", "Dungeon", "Mountain", "Forest");
+        Nodes(menu.UILocations, typeof(UISprite), "Tutorial_Active", "Dungeon");
         Nodes(menu.UILocations, typeof(BoxCollider), "Back_Background");
 
         menu.UIFloors = Node(root, "UIFloors");
