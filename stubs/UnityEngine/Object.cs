@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        public static implicit operator bool(Object o) { return o != null; }
-
         public static Object Instantiate(Object original)
         {
             Component component = original as Component;
