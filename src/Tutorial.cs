@@ -536,7 +536,7 @@ public class Tutorial : MonoBehaviour
 
 	private List<UILabel> _Labels = new List<UILabel>();
 	/// <summary>
-	/// Creates or reuses a label named "TutorialText_" plus textName under the given menu. With a
+	/// Creates or reuses a label named "TutorialText_" plus textName in the menu's UI root. With a
 	/// control name, the label sits next to that control at the offset. With null, the offset is
 	/// measured from the menu's parent origin.
 	/// </summary>
@@ -544,7 +544,7 @@ public class Tutorial : MonoBehaviour
 		float offsetX, float offsetY, string text, UIWidget.Pivot pivot, Color color)
 	{
 		UILabel label;
-		var item = Utils.FindNode(menu, "TutorialText_" + textName);
+		var item = Utils.FindNode(menu.root, "TutorialText_" + textName);
 		if (item == null)
 		{
 			var obj = new GameObject("TutorialText_" + textName);
