@@ -34,9 +34,9 @@ public class PaymentManager : MonoBehaviour {
 
         GoogleIABManager.billingSupportedEvent += HandleBillingSupported;
         GoogleIABManager.billingNotSupportedEvent += HandleBillingNotSupported;
-        GoogleIABManager.queryInventorySucceededEvent += HandleQueryInventoruSucceded;
+        GoogleIABManager.queryInventorySucceededEvent += HandleQueryInventorySucceeded;
         GoogleIABManager.queryInventoryFailedEvent += HandleQueryInventoryFailed;
-        GoogleIABManager.purchaseSucceededEvent += HandlePurchaseSucceded;
+        GoogleIABManager.purchaseSucceededEvent += HandlePurchaseSucceeded;
         GoogleIABManager.purchaseFailedEvent += HandlePurchaseFailed;
         GoogleIABManager.consumePurchaseSucceededEvent += HandleConsumePurchaseSucceeded;
         GoogleIABManager.consumePurchaseFailedEvent += HandleConsumePurchaseFailed;
@@ -88,7 +88,7 @@ public class PaymentManager : MonoBehaviour {
         _IsCanMakePayment = false;
     }
 
-    private static void HandleQueryInventoruSucceded(List<GooglePurchase> products, List<GoogleSkuInfo> skus)
+    private static void HandleQueryInventorySucceeded(List<GooglePurchase> products, List<GoogleSkuInfo> skus)
     {       
     }
 
@@ -96,9 +96,9 @@ public class PaymentManager : MonoBehaviour {
     {        
     }
 
-    private static void HandlePurchaseSucceded(GooglePurchase product)
+    private static void HandlePurchaseSucceeded(GooglePurchase product)
     {
-        Debug.Log("PaymentManager.HandlePurchaseSucceded " + product.productId);
+        Debug.Log("PaymentManager.HandlePurchaseSucceeded " + product.productId);
         if (_PurchaseName == product.productId)
             GoogleIAB.consumeProduct(product.productId);
     }
