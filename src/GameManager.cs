@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour
 
         FPSCounter.Disabled = true;
 
-                gameObject.AddComponent<DataParser>();
+        gameObject.AddComponent<DataParser>();
 
         PaymentManager.Initialize();
 

@@ -13,7 +13,7 @@ public class SoundManager : MonoBehaviour
                 GameObject go = new GameObject("SoundManager");
                 DontDestroyOnLoad(go);
 
-                AudioSource audioSource = go.AddComponent<AudioSource>();
+                go.AddComponent<AudioSource>();
                 _Instance = go.AddComponent<SoundManager>();
 
                 GameObject soundSource = new GameObject("SoundSource");
@@ -90,8 +90,8 @@ public class SoundManager : MonoBehaviour
     void Awake()
     {
         audio.ignoreListenerVolume = true;
-        _SoundEnabled = PlayerPrefs.GetInt("SoundEnabled", 1) == 0 ? false : true;
-        _MusicEnabled = PlayerPrefs.GetInt("MusicEnabled", 1) == 0 ? false : true;
+        _SoundEnabled = PlayerPrefs.GetInt("SoundEnabled", 1) != 0;
+        _MusicEnabled = PlayerPrefs.GetInt("MusicEnabled", 1) != 0;
         _SoundVolume = PlayerPrefs.GetFloat("SoundVolume", 1f);
         _MusicVolume = PlayerPrefs.GetFloat("MusicVolume", .1f);
         SoundVolume = _SoundVolume;
